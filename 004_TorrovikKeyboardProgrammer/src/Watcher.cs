@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Threading;
+
+namespace Torrovik.Keyboard.Programmer
+{
+	internal class Watcher
+	{
+		FileSystemWatcher _watcher;
+		string _path;
+
+		public event EventHandler FileChanged;
+
+		public void Watch(string path)
+		{
+			_path = path;
+			if (File.Exists(path))
+			{
+				// The whole folder is watched for .xml writes. Events for other files are dropped
+				// in Watcher_Changed.
+				_watcher = new FileSystemWatcher(Path.GetDirectoryName(path))
+				{
+					NotifyFilter = NotifyFilters.LastWrite,
+					Filter = "*.xml",
+				};
+
+				// Add event handlers.
+				_watcher.Changed += new FileSystemEventHandler(Watcher_Changed);
+
+				// Begin watching.
+				_watcher.EnableRaisingEvents = true;
+			}
+			else
+			{
+				// A missing path turns off any earlier watcher, so FileChanged stops firing.
+				if (_watcher != null)
+				{
+					_watcher.EnableRaisingEvents = false;
+					_watcher = null;
+				}
+			}
+		}
+
+		private void Watcher_Changed(object sender, FileSystemEventArgs e)
+		{
+			// Paths are compared case-insensitively.
+			if (string.Compare(e.FullPath, _path, true) != 0)
+			{
+				// not our file
+				return;
+			}
+			
+			// hack : this is used to wait for the file to finish copying
+			Func<FileInfo, bool> isFileLocked = file => {
+				FileStream stream = null;
+				try
+				{
+					// An exclusive read-write open throws IOException while another process still
+					// holds the file.
+					stream = file.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+				} 
+				catch (IOException) {
+					//the file is unavailable because it is:
+					//still being written to
+					//or being processed by another thread
+					//or does not exist (has already been processed)
+					return true;
+				}
+				finally
+				{
+					if (stream != null)
+						stream.Close();
+				}
+
+				//file is not locked
+				return false;
+			};
+
+			var fileInfo = new FileInfo(e.FullPath);
+			// This blocks the watcher's thread-pool thread, checking every 500 ms. FileChanged is
+			// raised on that thread, not the UI thread.
+			while (isFileLocked(fileInfo)) 
+			{
+				Thread.Sleep(500);
+			}
+
+			FileChanged?.Invoke(this, new EventArgs());
+		}
+	}
+}
