@@ -24,7 +24,9 @@ namespace Torrovik.Keyboard.Core
         Left    = 0b_0000_0001,
         Right   = 0b_0000_0010,
         Above   = 0b_0000_0100,
-        Below   = 0b_0000_1000
+        Below   = 0b_0000_1000,
+        Diagonally = 0b_0001_0000,
+        Each    = 0b_0010_0000
     }
 
     /// <summary>

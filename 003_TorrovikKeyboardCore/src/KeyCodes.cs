@@ -197,6 +197,7 @@ namespace Torrovik.Keyboard.Core
             public static implicit operator int(Reserved r) => r.Value;
 
             public static readonly Reserved Pause = new Reserved(0xF0);
+            public static readonly Reserved Disabled = new Reserved(0xF1);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Torrovik.Keyboard.Core.Sequence
         /// <summary>Converts a logical key sequence into a device sequence.</summary>
         /// <param name="applicationSequence">The logical key sequence.</param>
         /// <returns>A command sequence string equivalent to the application representation.</returns>
-        public static string ToDeviceSequence(int[][] applicationSequence)
+        public static string ToDeviceSequence(this int[][] applicationSequence)
         {
             IEnumerable<int> keys = BuildDeviceSequence(applicationSequence);
             // Codes are joined with semicolons, so [[LControl, A]] becomes "224;4".
@@ -26,7 +26,7 @@ namespace Torrovik.Keyboard.Core.Sequence
         /// <summary>Converts a device key sequence into a logical sequence.</summary>
         /// <param name="deviceSequence">The device sequence.</param>
         /// <returns>An array representation of the key sequence.</returns>
-        public static int[][] ToApplicationSequence(int[] deviceSequence)
+        public static int[][] ToApplicationSequence(this int[] deviceSequence)
         {
             return BuildApplicationSequence(deviceSequence).ToArray();
         }
