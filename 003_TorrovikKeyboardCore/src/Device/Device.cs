@@ -231,8 +231,8 @@ namespace Torrovik.Keyboard.Core.Device
 
             if (report == null) return string.Empty;
 
-            // Byte 0 still holds the report id and is decoded with the rest.
-            string text = Encoding.ASCII.GetString(report).Trim('\0');
+            // Byte 0 holds the report id, so the text starts at byte 1.
+            string text = Encoding.ASCII.GetString(report, 1, report.Length - 1).Trim('\0');
             return text;
         }
 
