@@ -18,5 +18,6 @@ mkdir -p $winapi
 gcc -shared -fPIC -Wall -O2 -o $winapi/libwinapi.so stubs/winapi/winapi.c -lpthread -ldl
 for name in hid setupapi user32; do ln -sf libwinapi.so $winapi/lib$name.so; done
 export LD_LIBRARY_PATH="$PWD/$winapi${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
-export LD_PRELOAD="$PWD/$winapi/libwinapi.so"
+# Preloaded into Mono alone (test host and program), not into dotnet's own processes.
+winapi_preload="$PWD/$winapi/libwinapi.so"
 export MONO_IOMAP=all

@@ -101,7 +101,9 @@ namespace Torrovik.Tests
                 var hook = new KeyboardHook();
                 var seen = new System.Collections.Concurrent.ConcurrentQueue<HookedEventArgs>();
                 hook.KeyPressed += (s, e) => seen.Enqueue(e);
-                hook.Start();
+                // Started where there is no synchronization context, so events come in order on
+                // the hook's own thread.
+                System.Threading.Tasks.Task.Run(() => hook.Start()).Wait();
 
                 folder.Write("events", "down 0x41\nup 65\n");
                 NumlockToggler.Set(true);

@@ -23,15 +23,12 @@ namespace Torrovik.Keyboard.Programmer
         }
 
         /// <summary>
-        /// The list is built only while it is empty, so ordinary sequence changes leave it as it
-        /// is. Only a NewLayout event clears it for a rebuild.
+        /// The list is built again on every change, so it follows both new layouts and ordinary
+        /// sequence changes.
         /// </summary>
         private void _keyboardCtrl_KeySequenceChanged(object sender, Core.SequenceChangedEventArgs e)
         {
-            if (e.NewLayout)
-            {
-                listView1.Items.Clear();
-            }
+            listView1.Items.Clear();
 
             if (listView1.Items.Count == 0)
             {

@@ -175,7 +175,7 @@ namespace Torrovik.Keyboard.Programmer
                 case ProgressStage.Erase:
                     labelStage.Text = "Erasing...";
                     break;
-                case ProgressStage.Copy:
+                case ProgressStage.Write:
                     labelStage.Text = "Programming...";
                     break;
                 case ProgressStage.Verify:
