@@ -116,9 +116,7 @@ namespace Torrovik.Keyboard.Programmer
                 keyboard.LoadLayout(stream);
             }
 
-            _layoutPath = path;
-            _watcher.Watch(path);
-            Text = $"Keyboard Programmer - {Path.GetFileNameWithoutExtension(path)}";
+            UseLayout(path);
         }
 
         internal void SaveLayout(string path)
@@ -128,6 +126,11 @@ namespace Torrovik.Keyboard.Programmer
                 keyboard.SaveLayout(stream);
             }
 
+            UseLayout(path);
+        }
+
+        private void UseLayout(string path)
+        {
             _layoutPath = path;
             _watcher.Watch(path);
             Text = $"Keyboard Programmer - {Path.GetFileNameWithoutExtension(path)}";
