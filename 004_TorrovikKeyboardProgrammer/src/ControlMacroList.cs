@@ -30,42 +30,39 @@ namespace Torrovik.Keyboard.Programmer
         {
             listView1.Items.Clear();
 
-            if (listView1.Items.Count == 0)
+            var keys =
+                _keyboardCtrl.Rows.SelectMany(x => x.Items)
+                .Where(x => x is Core.Key)
+                .Select(x => x as Core.Key);
+
+            foreach (var key in keys)
             {
-                var keys =
-                    _keyboardCtrl.Rows.SelectMany(x => x.Items)
-                    .Where(x => x is Core.Key)
-                    .Select(x => x as Core.Key);
-
-                foreach (var key in keys)
+                // Keys without a macro get no row.
+                if (String.IsNullOrEmpty(key.Sequence))
                 {
-                    // Keys without a macro get no row.
-                    if (String.IsNullOrEmpty(key.Sequence))
-                    {
-                        continue;
-                    }
-
-                    var sequenceItems = _sequenceItemFactory.CreateFromDeviceSequence(key.Sequence);
-
-                    // Missing labels show as "? Unknown key ?" and side prefixes are dropped, so
-                    // "Left Ctrl" and "A" give "Ctrl+A".
-                    var codes =
-                        String.Join("+", sequenceItems.Select(si => si.Label ?? "? Unknown key ?").ToArray())
-                        .Replace("Left ", String.Empty)
-                        .Replace("Right ", String.Empty);
-
-                    // Cell order must match the Location, Key and Macro columns.
-                    var item =
-                        new ListViewItem(
-                            new[]
-                            {
-                                $"{key.Row}:{key.Column}",
-                                key.Legend,
-                                codes
-                            });
-
-                    listView1.Items.Add(item);
+                    continue;
                 }
+
+                var sequenceItems = _sequenceItemFactory.CreateFromDeviceSequence(key.Sequence);
+
+                // Missing labels show as "? Unknown key ?" and side prefixes are dropped, so
+                // "Left Ctrl" and "A" give "Ctrl+A".
+                var codes =
+                    String.Join("+", sequenceItems.Select(si => si.Label ?? "? Unknown key ?").ToArray())
+                    .Replace("Left ", String.Empty)
+                    .Replace("Right ", String.Empty);
+
+                // Cell order must match the Location, Key and Macro columns.
+                var item =
+                    new ListViewItem(
+                        new[]
+                        {
+                            $"{key.Row}:{key.Column}",
+                            key.Legend,
+                            codes
+                        });
+
+                listView1.Items.Add(item);
             }
         }
     }
