@@ -50,7 +50,7 @@ namespace Torrovik.Tests
                 window.Keyboard.SetSequence(window.KeyNamed("F13"), "4;5");
                 window.Form.SaveLayout(layout);
                 window.Form.OpenLayout(layout);
-                Assert.Equal(new[] { "1:22|F13|A+B" }, MacroRows(window));
+                Assert.Equal(new[] { "1:22|F13|a+b" }, MacroRows(window));
 
                 File.WriteAllText(Path.Combine(window.Root, "Definitions", "Small.xml"), Definitions.Small);
                 var definitions = window.Get<ComboBox>("comboBoxDefinitions");
@@ -71,7 +71,10 @@ namespace Torrovik.Tests
                 var editor = window.Get<SequenceEditor>("sequenceEditor");
                 var mapped = window.Get<ComboBox>("comboBoxMappedKeys");
 
-                Key(editor, "OnKeyDown", Keys.A);
+                Key(editor, "OnKeyDown", Keys.H | Keys.Shift);
+                Key(editor, "OnKeyDown", Keys.E);
+                Key(editor, "OnKeyDown", Keys.C | Keys.Control);
+                Key(editor, "OnKeyDown", Keys.D4 | Keys.Control | Keys.Alt);
                 // Shift pressed and released alone: the hook's events say which Shift it was.
                 window.Stub.Write("events", "down 0xA0\nup 0xA0\n");
                 Key(editor, "OnKeyDown", Keys.ShiftKey | Keys.Shift);
@@ -80,10 +83,12 @@ namespace Torrovik.Tests
                 window.Get<Button>("buttonAddKey").PerformClick();
                 Key(editor, "OnKeyDown", Keys.Escape);
                 Key(editor, "OnKeyDown", Keys.Back);
+                var pause = window.Get<NumericUpDown>("numericUpDownPause");
+                pause.Value = pause.Maximum;
                 window.Get<Button>("buttonPause").PerformClick();
 
-                Assert.Equal("4;225;225;43;240;10", window.KeyNamed("F13").Sequence);
-                Assert.Equal(new[] { "1:22|F13|A+Shift+Tab+Pause 100 ms" }, MacroRows(window));
+                Assert.Equal("225;11;8;224;6;230;33;225;225;43;240;223", window.KeyNamed("F13").Sequence);
+                Assert.Equal(new[] { "1:22|F13|H+e+Ctrl+C+€+Shift+Tab+Pause 2230 ms" }, MacroRows(window));
             }
         }
 
@@ -100,6 +105,8 @@ namespace Torrovik.Tests
                 window.Form.SaveLayout(layout);
 
                 window.Form.OpenLayout(layout);
+                var reloads = 0;
+                window.Get<Watcher>("_watcher").FileChanged += (sender, e) => reloads++;
                 f13 = window.KeyNamed("F13");
                 Assert.Equal("224;4", f13.Sequence);
                 Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 200, 138).ToArgb(), f13.Color.Value.ToArgb());
@@ -109,6 +116,11 @@ namespace Torrovik.Tests
                 File.WriteAllText(layout, File.ReadAllText(layout).Replace("label=\"F13\"", "label=\"Copy\""));
                 ProgrammerWindow.PumpUntil(() => window.Keyboard.AllKeys().Any(k => k.Legend == "Copy"));
                 Assert.Equal("224;4", window.KeyNamed("Copy").Sequence);
+                // One write, one reload, also after the reload.
+                File.WriteAllText(layout, File.ReadAllText(layout).Replace("label=\"Copy\"", "label=\"Paste\""));
+                ProgrammerWindow.PumpUntil(() => window.Keyboard.AllKeys().Any(k => k.Legend == "Paste"));
+                ProgrammerWindow.PumpUntil(() => false, 1500);
+                Assert.Equal(2, reloads);
             }
         }
 
@@ -118,9 +130,10 @@ namespace Torrovik.Tests
             using (var window = new ProgrammerWindow())
             {
                 window.Keyboard.SetSequence(window.KeyNamed("F13"), "224;6");
-                window.Keyboard.SetSequence(window.KeyNamed("F14"), "241");
-                window.Click(F13X, BlockY + 50);
-                window.Click(F14X, BlockY + 50);
+                window.Click(F14X, BlockY);
+                var mapped = window.Get<ComboBox>("comboBoxMappedKeys");
+                mapped.SelectedItem = mapped.Items.Cast<KeyMapping>().Single(m => m.Label == "Disabled");
+                window.Get<Button>("buttonAddKey").PerformClick();
                 KeyGrouper.Apply(window.Keyboard, window.KeyNamed("F17"), window.KeyNamed("F18"));
 
                 window.Get<Button>("buttonProgram").PerformClick();
@@ -171,13 +184,16 @@ namespace Torrovik.Tests
                 tabs.SelectedTab = window.Get<TabPage>("tabPageTest");
                 ProgrammerWindow.PumpUntil(() => false, 200);
 
-                window.Stub.Write("events", "down 0x41\nup 0x41\ndown 0x7C\nup 0x7C\ndown 0xA2\ndown 0x41\nup 0x41\nup 0xA2\n");
-                ProgrammerWindow.PumpUntil(() => window.KeyNamed("F16").Hit > 0);
+                window.Stub.Write("events", "down 0x41\nup 0x41\ndown 0x7C\nup 0x7C\ndown 0xA2\ndown 0x41\nup 0x41\nup 0xA2\n"
+                    + "down 0x42\ndown 0x42\nup 0x42\ndown 0x43\nup 0x43\n");
+                ProgrammerWindow.PumpUntil(() => window.KeyNamed("C").Hit > 0);
 
                 Assert.Equal(1, window.KeyNamed("A").Hit);
                 Assert.Equal(1, window.KeyNamed("F13").Hit);
                 Assert.Equal(1, window.KeyNamed("F16").Hit);
-                Assert.Equal(0, window.KeyNamed("B").Hit);
+                // A key held down repeats its key down, and is still one hit.
+                Assert.Equal(1, window.KeyNamed("B").Hit);
+                Assert.Equal(1, window.KeyNamed("C").Hit);
             }
         }
     }

@@ -64,8 +64,8 @@ namespace Torrovik.Keyboard.Programmer
 
                 // A repeated key down would append the same codes again, so the tail of _sequence
                 // is compared first. For example, [4,5] followed by [5] adds nothing. The tail is
-                // checked only when _sequence is longer than the new codes.
-                var comparison = (_sequence.Count <= codeSequence.Length) ? new int[] { } : _sequence.Skip(_sequence.Count - codeSequence.Length);
+                // checked whenever _sequence is at least as long as the new codes.
+                var comparison = (_sequence.Count < codeSequence.Length) ? new int[] { } : _sequence.Skip(_sequence.Count - codeSequence.Length);
 
                 var equal = codeSequence.SequenceEqual(comparison);
 

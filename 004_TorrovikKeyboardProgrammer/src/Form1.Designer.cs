@@ -276,7 +276,7 @@ namespace Torrovik.Keyboard.Programmer
             // 
             this.numericUpDownPause.Increment = new decimal(new int[] { 10, 0, 0, 0 });
             this.numericUpDownPause.Location = new System.Drawing.Point(110, 212);
-            this.numericUpDownPause.Maximum = new decimal(new int[] { 2550, 0, 0, 0 });
+            this.numericUpDownPause.Maximum = new decimal(new int[] { 2230, 0, 0, 0 });
             this.numericUpDownPause.Name = "numericUpDownPause";
             this.numericUpDownPause.Size = new System.Drawing.Size(80, 20);
             this.numericUpDownPause.TabIndex = 6;

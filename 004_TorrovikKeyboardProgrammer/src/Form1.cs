@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Torrovik.Keyboard.Core;
 using Torrovik.Keyboard.Core.Device;
 using Torrovik.Keyboard.Core.Reader;
+using Torrovik.Keyboard.Core.Sequence;
 
 namespace Torrovik.Keyboard.Programmer
 {
@@ -131,8 +132,13 @@ namespace Torrovik.Keyboard.Programmer
 
         private void UseLayout(string path)
         {
-            _layoutPath = path;
-            _watcher.Watch(path);
+            // The watcher already follows the layout in use, so a reload or a save over it keeps it.
+            if (path != _layoutPath)
+            {
+                _layoutPath = path;
+                _watcher.Watch(path);
+            }
+
             Text = $"Keyboard Programmer - {Path.GetFileNameWithoutExtension(path)}";
         }
 
@@ -227,7 +233,9 @@ namespace Torrovik.Keyboard.Programmer
             {
                 var codes = (key.Sequence ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(byte.Parse).ToArray();
 
-                if (codes.Length == 1 && codes[0] == KeyCodes.Reserved.Disabled)
+                // As the editor reads it: the Disabled code alone is stored as a modifier, twice.
+                var sequence = codes.Select(c => (int)c).ToArray().ToApplicationSequence();
+                if (sequence.Length == 1 && sequence[0].SequenceEqual(new int[] { KeyCodes.Reserved.Disabled }))
                 {
                     device.SetKeyCode((byte)key.Column, (byte)key.Row, Core.Device.Device.KeyType.Disabled, 0);
                 }

@@ -8,12 +8,20 @@ namespace Torrovik.Keyboard.Programmer
 	{
 		FileSystemWatcher _watcher;
 		string _path;
+		DateTime _lastWriteTime;
 
 		public event EventHandler FileChanged;
 
 		public void Watch(string path)
 		{
 			_path = path;
+			// Any earlier watcher is turned off first, so FileChanged stops firing for it.
+			if (_watcher != null)
+			{
+				_watcher.EnableRaisingEvents = false;
+				_watcher = null;
+			}
+
 			if (File.Exists(path))
 			{
 				// The whole folder is watched for .xml writes. Events for other files are dropped
@@ -29,15 +37,6 @@ namespace Torrovik.Keyboard.Programmer
 
 				// Begin watching.
 				_watcher.EnableRaisingEvents = true;
-			}
-			else
-			{
-				// A missing path turns off any earlier watcher, so FileChanged stops firing.
-				if (_watcher != null)
-				{
-					_watcher.EnableRaisingEvents = false;
-					_watcher = null;
-				}
 			}
 		}
 
@@ -83,6 +82,14 @@ namespace Torrovik.Keyboard.Programmer
 			{
 				Thread.Sleep(500);
 			}
+
+			// One write can raise several Changed events; FileChanged is raised once for each
+			// time the file was written.
+			if (fileInfo.LastWriteTimeUtc == _lastWriteTime)
+			{
+				return;
+			}
+			_lastWriteTime = fileInfo.LastWriteTimeUtc;
 
 			FileChanged?.Invoke(this, new EventArgs());
 		}
