@@ -9,6 +9,7 @@ namespace Torrovik.Keyboard.Programmer
 		FileSystemWatcher _watcher;
 		string _path;
 		DateTime _lastWriteTime;
+		readonly object _lastWriteLock = new object();
 
 		public event EventHandler FileChanged;
 
@@ -76,6 +77,8 @@ namespace Torrovik.Keyboard.Programmer
 			};
 
 			var fileInfo = new FileInfo(e.FullPath);
+			// The first event of a write can come before the writer holds the file, as it empties it.
+			Thread.Sleep(100);
 			// This blocks the watcher's thread-pool thread, checking every 500 ms. FileChanged is
 			// raised on that thread, not the UI thread.
 			while (isFileLocked(fileInfo)) 
@@ -83,13 +86,16 @@ namespace Torrovik.Keyboard.Programmer
 				Thread.Sleep(500);
 			}
 
-			// One write can raise several Changed events; FileChanged is raised once for each
-			// time the file was written.
-			if (fileInfo.LastWriteTimeUtc == _lastWriteTime)
+			// One write can raise several Changed events, on several threads at once; FileChanged
+			// is raised once for each time the file was written.
+			lock (_lastWriteLock)
 			{
-				return;
+				if (fileInfo.LastWriteTimeUtc == _lastWriteTime)
+				{
+					return;
+				}
+				_lastWriteTime = fileInfo.LastWriteTimeUtc;
 			}
-			_lastWriteTime = fileInfo.LastWriteTimeUtc;
 
 			FileChanged?.Invoke(this, new EventArgs());
 		}
