@@ -63,7 +63,8 @@ namespace Torrovik.Tests
             {
                 var path = folder.File("firmware.dfu");
                 var image = DfuFile.Pattern(5000);
-                DfuFile.Write(path, "Firmware", (0x08008000, image));
+                var second = DfuFile.Pattern(300).Reverse().ToArray();
+                DfuFile.Write(path, "Firmware", (0x08008000, image), (0x08010000, second));
                 var reader = new DfuReader(path);
                 reader.Read();
                 var manager = new DeviceManager();
@@ -75,9 +76,11 @@ namespace Torrovik.Tests
                 upgrader.Upgrade(manager.Devices.Single(), reader.Targets[0]);
 
                 Assert.Equal(new[] { ProgressStage.Erase, ProgressStage.Write, ProgressStage.Verify }, stages.Distinct().ToArray());
-                Assert.Equal(3, stages.Count(s => s == ProgressStage.Write));
+                Assert.Equal(4, stages.Count(s => s == ProgressStage.Write));
                 Assert.Equal("keyboard", folder.Read("mode").Trim());
+                // Both elements stay: the second's writing erases nothing of the first.
                 Assert.Equal(image, ReadFlash(folder.Read("flash"), 0x08008000, image.Length));
+                Assert.Equal(second, ReadFlash(folder.Read("flash"), 0x08010000, second.Length));
                 manager.Find();
                 Assert.Empty(manager.Devices);
             }

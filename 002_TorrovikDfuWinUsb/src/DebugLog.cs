@@ -105,8 +105,11 @@ namespace Torrovik.DfuWinUsb
         public static void StopThread()
         {
             Log("Logger Closing");
-            LogRunning = false;
-            _logMessages.CompleteAdding();
+            lock (_logMessages)
+            {
+                LogRunning = false;
+                _logMessages.CompleteAdding();
+            }
         }
 
         private static System.Threading.Thread ThreadingLog;
@@ -126,19 +129,22 @@ namespace Torrovik.DfuWinUsb
         {
             if (!LogRunning) return;
 
-            // The second LogRunning test narrows, but does not close, the window in which
-            // StopThread may complete the queue before Add runs.
+            // The second LogRunning test is made under the lock that StopThread completes the
+            // queue under, so Add never meets a completed queue.
             if (UsebackgroundWorkerThreaad)
             {
-                if (LogRunning)
+                lock (_logMessages)
                 {
-                    LogMessage temp = new LogMessage();
-                    temp.text = msg;
-                    temp.time = DateTime.Now;
-                    // Default-typed messages carry every flag bit, so any nonzero filter lets them
-                    // through.
-                    temp.type = (LOG_TYPE)0xffff;
-                    _logMessages.Add(temp);
+                    if (LogRunning)
+                    {
+                        LogMessage temp = new LogMessage();
+                        temp.text = msg;
+                        temp.time = DateTime.Now;
+                        // Default-typed messages carry every flag bit, so any nonzero filter lets them
+                        // through.
+                        temp.type = (LOG_TYPE)0xffff;
+                        _logMessages.Add(temp);
+                    }
                 }
             }
             else LogDirect(msg);
@@ -152,13 +158,16 @@ namespace Torrovik.DfuWinUsb
  
             if (UsebackgroundWorkerThreaad)
             {
-                if (LogRunning) 
-                { 
-                    LogMessage temp = new LogMessage();
-                    temp.text = msg;
-                    temp.time = DateTime.Now;
-                    temp.type = type;
-                    _logMessages.Add(temp);
+                lock (_logMessages)
+                {
+                    if (LogRunning) 
+                    { 
+                        LogMessage temp = new LogMessage();
+                        temp.text = msg;
+                        temp.time = DateTime.Now;
+                        temp.type = type;
+                        _logMessages.Add(temp);
+                    }
                 }
             }
             else LogDirect(msg);

@@ -130,11 +130,11 @@ namespace Torrovik.DfuWinUsb
 
         public IList<UsbConfiguration> GetConfigurations()
         {
-            // Results are cached, so descriptors are read only once for each Device.
+            // Results are cached once every descriptor is read, so a failed read is tried again.
             if (Configurations != null)
                 return Configurations;
 
-            Configurations = new List<UsbConfiguration>();
+            var configurations = new List<UsbConfiguration>();
 
              
             // device descriptor
@@ -172,14 +172,14 @@ namespace Torrovik.DfuWinUsb
                 Marshal.WriteByte(p, 0);
                 Marshal.Copy(data, 0, p, data.Count());
   
-                Configurations.Add(new UsbConfiguration(this, p, data.Count()));
+                configurations.Add(new UsbConfiguration(this, p, data.Count()));
             }
             finally
             {
                 Marshal.FreeHGlobal(p);
             }
 
-            return Configurations;
+            return Configurations = configurations;
         }
         #region Dfu Commands
 

@@ -28,62 +28,75 @@ namespace Torrovik.DfuWinUsb
         {
             device.Open();
 
-            // put into idle state if required
-            if (device.Status() != DfuState.DfuIdle)
-                device.ResetToIdle();
-
-            // The sector list comes from the text of the first interface's string descriptor;
-            // read-only sectors are left out.
-            var sectors = EepromDescriptor.Parse(device.DefaultConfiguration.Interfaces[0].Description()).Sectors.Where(x => !x.ReadOnly).ToList();
-
-            foreach (var element in target.Image())
+            // The device is closed also when a check, the verify or the device itself fails.
+            try
             {
-                // check if address is at the start of the first sector
-                if (element.Address < sectors.First().Start)
-                    throw new InvalidOperationException("Firmware start address not matching the start of the programmable memory");
+                // put into idle state if required
+                if (device.Status() != DfuState.DfuIdle)
+                    device.ResetToIdle();
 
-                // erase sectors
-                for (int i = 0; i < sectors.Count; ++i)
+                // The sector list comes from the text of the first interface's string descriptor;
+                // read-only sectors are left out.
+                var sectors = EepromDescriptor.Parse(device.DefaultConfiguration.Interfaces[0].Description()).Sectors.Where(x => !x.ReadOnly).ToList();
+
+                var erased = false;
+                foreach (var element in target.Image())
                 {
-                    var sector = sectors[i];
-                    Progress?.Invoke(this, new ProgressEventArgs(ProgressStage.Erase, i, sectors.Count));
-                    device.EraseSector((uint)sector.Start);
+                    // check if address is at the start of the first sector
+                    if (element.Address < sectors.First().Start)
+                        throw new InvalidOperationException("Firmware start address not matching the start of the programmable memory");
+
+                    // erase sectors, once before the first element, so later elements keep what the
+                    // earlier ones wrote
+                    for (int i = 0; !erased && i < sectors.Count; ++i)
+                    {
+                        var sector = sectors[i];
+                        Progress?.Invoke(this, new ProgressEventArgs(ProgressStage.Erase, i, sectors.Count));
+                        device.EraseSector((uint)sector.Start);
+                    }
+                    erased = true;
+
+                    // write data
+                    device.SetAddress(element.Address);
+                    var size = device.DefaultConfiguration.TransferSize;
+                    // For example 2500 bytes with a transfer size of 1024 gives 3 blocks, the last one
+                    // carrying 452 bytes.
+                    var count = (int)Math.Ceiling(element.Data.Count / (double)size);
+
+                    for (int i = 0; i < count; ++i)
+                    {
+                        Progress?.Invoke(this, new ProgressEventArgs(ProgressStage.Write, i + 1, count));
+
+                        device.Write(i, element.Data.Skip(i * size).Take(size).ToArray());
+                    }
+
+                    // switch back to idle and verify
+                    device.ResetToIdle();
+
+                    for (int i = 0; i < count; ++i)
+                    {
+                        Progress?.Invoke(this, new ProgressEventArgs(ProgressStage.Verify, i + 1, count));
+
+                        var source = element.Data.Skip(i * size).Take(size).ToArray();
+                        // The device may return a full block, so only the image's own byte count is
+                        // compared.
+                        var output = device.Read(i).Take(source.Length).ToArray();
+
+                        if (!output.SequenceEqual(source))
+                            throw new InvalidOperationException("**** Verifcation failed ****");
+                    }
+
+                    // uploads leave the device in upload idle; the next element's download and the
+                    // detach need idle
+                    device.ResetToIdle();
                 }
 
-                // write data
-                device.SetAddress(element.Address);
-                var size = device.DefaultConfiguration.TransferSize;
-                // For example 2500 bytes with a transfer size of 1024 gives 3 blocks, the last one
-                // carrying 452 bytes.
-                var count = (int)Math.Ceiling(element.Data.Count / (double)size);
-
-                for (int i = 0; i < count; ++i)
-                {
-                    Progress?.Invoke(this, new ProgressEventArgs(ProgressStage.Write, i + 1, count));
-
-                    device.Write(i, element.Data.Skip(i * size).Take(size).ToArray());
-                }
-
-                // switch back to idle and verify
-                device.ResetToIdle();
-
-                for (int i = 0; i < count; ++i)
-                {
-                    Progress?.Invoke(this, new ProgressEventArgs(ProgressStage.Verify, i + 1, count));
-
-                    var source = element.Data.Skip(i * size).Take(size).ToArray();
-                    // The device may return a full block, so only the image's own byte count is
-                    // compared.
-                    var output = device.Read(i).Take(source.Length).ToArray();
-
-                    if (!output.SequenceEqual(source))
-                        throw new InvalidOperationException("**** Verifcation failed ****");
-                }
+                device.Detach();
             }
-
-            device.ResetToIdle();
-            device.Detach();
-            device.Close();
+            finally
+            {
+                device.Close();
+            }
         }
     }
 }
