@@ -55,8 +55,11 @@ namespace Torrovik.Tests
             var stream = new MemoryStream();
             keyboard.SaveLayout(stream);
 
+            // A group with a position where this keyboard has no key is left out.
+            var text = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Replace("</keys>", "<key r='3' c='1' groupedWith='5:3:1' /></keys>");
+
             var other = Keyboard();
-            other.LoadLayout(new MemoryStream(stream.ToArray()));
+            other.LoadLayout(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)));
 
             var read = other.KeyAt(0, 1);
             Assert.Equal("Macro", read.Legend);
@@ -66,6 +69,7 @@ namespace Torrovik.Tests
             Assert.Equal(2, read.Width);
             Assert.Same(read, other.KeyAt(1, 1).GroupedWithItem);
             Assert.Equal(NeighbourPosition.Left, other.KeyAt(1, 1).GroupedWith);
+            Assert.Equal(NeighbourPosition.None, other.KeyAt(1, 3).GroupedWith);
         }
 
         [Fact]
@@ -82,11 +86,15 @@ namespace Torrovik.Tests
             Assert.Equal(2, At(2, 1).Height);
             Assert.Equal(NeighbourPosition.Above, At(2, 2).GroupedWith);
 
-            // Already grouped, and not neighbours: nothing changes.
+            // Already grouped, not neighbours, and a diagonal block holding a grouped key: nothing
+            // changes.
             KeyGrouper.Apply(keyboard, At(1, 1), At(1, 2));
             KeyGrouper.Apply(keyboard, At(0, 2), At(2, 3));
+            KeyGrouper.Apply(keyboard, At(1, 2), At(2, 3));
             Assert.Equal(NeighbourPosition.None, At(1, 2).GroupedWith);
             Assert.Equal(NeighbourPosition.None, At(2, 3).GroupedWith);
+            Assert.Same(At(2, 1), At(2, 2).GroupedWithItem);
+            Assert.Equal(1, At(1, 2).Width);
 
             KeyGrouper.Apply(keyboard, At(1, 3), At(0, 2));
             Assert.Equal(2, At(0, 2).Width);

@@ -44,16 +44,21 @@ namespace Torrovik.Keyboard.Core
             }
             if (neighbour == NeighbourPosition.Diagonally)
             {
-                a.Width += b.Width;
-                a.Height += b.Height;
-                a.Selected = true;
-                b.Selected = false;
                 // A diagonal merge covers a 2x2 block. The keys beside and below a are absorbed
-                // along with b, and each points back to a.
+                // along with b, and each points back to a, so they too must be free keys.
                 var location = keyboard.LogicalLocation(a);
                 var tl = keyboard.KeyAt(location.Column + 1, location.Row);
                 var bl = keyboard.KeyAt(location.Column, location.Row + 1);
                 var br = b;
+                if (tl?.GroupedWith != NeighbourPosition.None || bl?.GroupedWith != NeighbourPosition.None)
+                {
+                    return;
+                }
+
+                a.Width += b.Width;
+                a.Height += b.Height;
+                a.Selected = true;
+                b.Selected = false;
 
                 tl.GroupedWith = NeighbourPosition.Left;
                 bl.GroupedWith = NeighbourPosition.Above;

@@ -206,6 +206,11 @@ BOOL HidD_GetPreparsedData(void *handle, void **data)
     return keyboard_connected();
 }
 
+BOOL HidD_FreePreparsedData(void *data)
+{
+    return data == &preparsed;
+}
+
 int32_t HidP_GetCaps(void *data, HIDP_CAPS *caps)
 {
     memset(caps, 0, sizeof *caps);

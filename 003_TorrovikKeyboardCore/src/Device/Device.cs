@@ -123,6 +123,8 @@ namespace Torrovik.Keyboard.Core.Device
             HidD_SetFeature(SafeFileHandle HidDeviceObject, byte[] reportBuffer, int length);
         [DllImport("hid.dll", SetLastError = true)]
         internal static extern Int32 HidP_GetCaps(IntPtr PreparsedData, ref HIDP_CAPS Capabilities);
+        [DllImport("hid.dll", SetLastError = true)]
+        internal static extern bool HidD_FreePreparsedData(IntPtr PreparsedData);
        [DllImport("hid.dll", SetLastError = true)]
         private static extern bool
             HidD_GetProductString(SafeFileHandle HidDeviceObject, byte[] lpReportBuffer, int length);
@@ -154,6 +156,7 @@ namespace Torrovik.Keyboard.Core.Device
             HidD_GetPreparsedData(_handle, ref PreparsedData);
             // These capability lengths size every report buffer built later.
             HidP_GetCaps(PreparsedData, ref _capabilities);
+            HidD_FreePreparsedData(PreparsedData);
 
             // isAsync must be true to match the overlapped handle.
             _stream = new FileStream(_handle, FileAccess.ReadWrite, _capabilities.FeatureReportByteLength, true);
@@ -191,10 +194,10 @@ namespace Torrovik.Keyboard.Core.Device
         public async Task SendOutputReport(byte[] buffer)
         {
             // The length must match exactly, or nothing is written.
-            if (buffer.Length != _capabilities.InputReportByteLength)
+            if (buffer.Length != _capabilities.OutputReportByteLength)
             {
                 // Buffer does not match the size in the sdapie, it must be the same size
-                throw new ArgumentException($"Buffer size needs to match that reported in capabilities of {_capabilities.InputReportByteLength} bytes");
+                throw new ArgumentException($"Buffer size needs to match that reported in capabilities of {_capabilities.OutputReportByteLength} bytes");
             }
             await _stream.WriteAsync(buffer, 0, buffer.Length);
             _stream.Flush(); // Not needed when writing but called just in case
@@ -206,7 +209,7 @@ namespace Torrovik.Keyboard.Core.Device
         public async Task<byte[]> ReadInputReport() {
             try
             {
-                byte[] buffer = new byte[_capabilities.OutputReportByteLength];
+                byte[] buffer = new byte[_capabilities.InputReportByteLength];
                 // Returns null on an IOException, so callers must check for null.
                 await _stream.ReadAsync(buffer, 0, buffer.Length);
                 return buffer;
@@ -297,7 +300,9 @@ namespace Torrovik.Keyboard.Core.Device
                 Out[lastindex + 1] = (byte)text[lastindex];
             }
 
-            Out[lastindex + 1] = 0;
+            // A name that fills the report has no room for the terminator.
+            if (lastindex + 1 < Out.Length)
+                Out[lastindex + 1] = 0;
 
             return HidD_SetFeature(_handle, Out, Out.Length);
         }
@@ -367,7 +372,9 @@ namespace Torrovik.Keyboard.Core.Device
                 Out[lastindex + 1] = (byte)mapName[lastindex];
             }
 
-            Out[lastindex + 1] = 0;
+            // A name that fills the report has no room for the terminator.
+            if (lastindex + 1 < Out.Length)
+                Out[lastindex + 1] = 0;
 
             return HidD_SetFeature(_handle, Out, Out.Length);
         }

@@ -64,11 +64,18 @@ namespace Torrovik.Keyboard.Core.Device
                 foreach (var device in foundDevices)
                 {
                     device.Open();
-                    device.ProductName = device.GetProductString();
-                    device.SerialNumber = device.GetFeatureReportAsString(ReportId.SerialNumber);
-                    device.MapName = device.GetFeatureReportAsString(ReportId.MapName);
-                    device.Firmware = device.GetFeatureReportAsString(ReportId.FirmwareVersion);
-                    device.Close();
+                    try
+                    {
+                        device.ProductName = device.GetProductString();
+                        device.SerialNumber = device.GetFeatureReportAsString(ReportId.SerialNumber);
+                        device.MapName = device.GetFeatureReportAsString(ReportId.MapName);
+                        device.Firmware = device.GetFeatureReportAsString(ReportId.FirmwareVersion);
+                    }
+                    finally
+                    {
+                        // Closed also when a read fails, before the failure reaches the catch below.
+                        device.Close();
+                    }
 
                     DebugLog.Log($"Found HID, serial number {device.SerialNumber.ToString()}");
                 }

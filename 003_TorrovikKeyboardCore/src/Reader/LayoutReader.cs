@@ -67,7 +67,8 @@ namespace Torrovik.Keyboard.Core.Reader
                     var parts = groupedWithAttribute.Value.Split(':');
 
                     item.GroupedWithItem = keys.Where(x => x.Column == int.Parse(parts[0]) && x.Row == int.Parse(parts[1])).FirstOrDefault();
-                    item.GroupedWith = (NeighbourPosition)int.Parse(parts[2]);
+                    // A group with a position that has no key is ignored, as an entry for one is.
+                    item.GroupedWith = item.GroupedWithItem == null ? NeighbourPosition.None : (NeighbourPosition)int.Parse(parts[2]);
 
                     // For Left and Above the neighbour grows by this key's size so it covers both;
                     // Right and Below change no sizes.
