@@ -121,6 +121,13 @@ namespace Torrovik.Tests
                 ProgrammerWindow.PumpUntil(() => window.Keyboard.AllKeys().Any(k => k.Legend == "Paste"));
                 ProgrammerWindow.PumpUntil(() => false, 1500);
                 Assert.Equal(2, reloads);
+
+                // A change seen after the file is gone ends without waiting for it to come free.
+                File.Delete(layout);
+                var changed = typeof(Watcher).GetMethod("Watcher_Changed", BindingFlags.NonPublic | BindingFlags.Instance);
+                var handled = System.Threading.Tasks.Task.Run(() => changed.Invoke(window.Get<Watcher>("_watcher"), new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, window.Root, "saved.xml") }));
+                Assert.True(handled.Wait(3000));
+                Assert.Equal(2, reloads);
             }
         }
 
@@ -154,16 +161,27 @@ namespace Torrovik.Tests
             using (var window = new ProgrammerWindow())
             {
                 var image = DfuFile.Pattern(3000);
-                DfuFile.Write(Path.Combine(window.Root, "Firmwares", "DEL984_2.dfu"), "Old", (0x08008000u, DfuFile.Pattern(10)));
-                DfuFile.Write(Path.Combine(window.Root, "Firmwares", "DEL984_10.dfu"), "New", (0x08008000u, image));
+                // Windows tells the window that a device came or went.
+                void DeviceChanged() => typeof(Form1).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(window.Form, new object[] { Message.Create(window.Form.Handle, 0x0219, System.IntPtr.Zero, System.IntPtr.Zero) });
+                Directory.Delete(Path.Combine(window.Root, "Firmwares"));
 
                 window.Get<TabControl>("tabControl").SelectedTab = window.Get<TabPage>("tabPageUpgrade");
                 var upgrade = window.Get<ControlUpgrade>("controlUpgrade");
                 ((Button)upgrade.Controls.Find("buttonUpgrade", true)[0]).PerformClick();
                 Assert.Equal("dfu", window.Stub.Read("mode").Trim());
-                // Windows tells the window that a device came or went.
-                typeof(Form1).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(window.Form, new object[] { Message.Create(window.Form.Handle, 0x0219, System.IntPtr.Zero, System.IntPtr.Zero) });
+                DeviceChanged();
+
+                // With no firmware folder the upgrade fails with a message, and the next one runs.
+                ProgrammerWindow.PumpUntil(() => Application.OpenForms.Cast<Form>().Any(f => f.Modal));
+                var message = Application.OpenForms.Cast<Form>().Single(f => f.Modal);
+                message.Invoke(new System.Action(message.Close));
+                ProgrammerWindow.PumpUntil(() => upgrade.Controls.Find("panelUpgradeNow", true)[0].Visible);
+                Assert.Equal("dfu", window.Stub.Read("mode").Trim());
+                Directory.CreateDirectory(Path.Combine(window.Root, "Firmwares"));
+                DfuFile.Write(Path.Combine(window.Root, "Firmwares", "DEL984_2.dfu"), "Old", (0x08008000u, DfuFile.Pattern(10)));
+                DfuFile.Write(Path.Combine(window.Root, "Firmwares", "DEL984_10.dfu"), "New", (0x08008000u, image));
+                DeviceChanged();
 
                 ProgrammerWindow.PumpUntil(() => window.Stub.Read("mode").Trim() == "keyboard", 20000);
                 ProgrammerWindow.PumpUntil(() => upgrade.Controls.Find("panelUpgradeNow", true)[0].Visible);

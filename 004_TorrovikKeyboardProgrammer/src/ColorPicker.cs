@@ -63,14 +63,19 @@ namespace Torrovik.Keyboard.Programmer
             // Every item must be a PlasticColor, or this cast throws.
             var plasticColor = (PlasticColor)Items[e.Index];
 
-            graphics.FillRectangle(new SolidBrush(e.BackColor), bounds);
+            using (var backBrush = new SolidBrush(e.BackColor))
+            using (var colorBrush = new SolidBrush(plasticColor.Color))
+            using (var textBrush = new SolidBrush(e.ForeColor))
+            {
+                graphics.FillRectangle(backBrush, bounds);
 
-            // The swatch spans X+3 to X+33 and runs from 2px below the top to 3px above the
-            // bottom.
-            graphics.FillRectangle(new SolidBrush(plasticColor.Color), bounds.X + 3, bounds.Y + 2, 30, bounds.Height - 5);
+                // The swatch spans X+3 to X+33 and runs from 2px below the top to 3px above the
+                // bottom.
+                graphics.FillRectangle(colorBrush, bounds.X + 3, bounds.Y + 2, 30, bounds.Height - 5);
 
-            // Text starts at X+35, leaving a 2px gap after the swatch.
-            graphics.DrawString(plasticColor.Name, Font, new SolidBrush(e.ForeColor), bounds.X + 35, bounds.Top + 2);
+                // Text starts at X+35, leaving a 2px gap after the swatch.
+                graphics.DrawString(plasticColor.Name, Font, textBrush, bounds.X + 35, bounds.Top + 2);
+            }
 
             base.OnDrawItem(e);
         }

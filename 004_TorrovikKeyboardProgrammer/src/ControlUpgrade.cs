@@ -41,8 +41,18 @@ namespace Torrovik.Keyboard.Programmer
             var device = Core.Device.DeviceManager.Instance.ActiveDevice;
 
             device.Open();
-            device.DropToBootloader();
-            device.Close();
+            try
+            {
+                device.DropToBootloader();
+            }
+            catch (Exception x)
+            {
+                MessageBox.Show($"Upgrade - {x.Message}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                device.Close();
+            }
         }
 
         [Category("Behavior")]
@@ -93,17 +103,18 @@ namespace Torrovik.Keyboard.Programmer
 
             DebugLog.Log("Perform upgrade");
 
-            var firmware = GetLatestFirmware();
-
             var upgrader = new Upgrader();
             upgrader.Progress += Upgrader_Progress;
 
-            // The flash runs off the UI thread. Its exceptions are caught inside, so a failed
-            // flash still restores the panels and releases the semaphore.
+            // The firmware is read and flashed off the UI thread. Their exceptions are caught
+            // inside, so a missing firmware or a failed flash still restores the panels and
+            // releases the semaphore.
             await Task.Factory.StartNew(() =>
             {
                 try
                 {
+                    var firmware = GetLatestFirmware();
+
                     // Flashes the first found device with the first target of the file.
                     upgrader.Upgrade(_deviceManager.Devices[0], firmware.Targets[0]);
                 }

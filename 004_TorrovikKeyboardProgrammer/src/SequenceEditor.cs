@@ -40,8 +40,11 @@ namespace Torrovik.Keyboard.Programmer
 			// the static provider.
 			_sequenceItemFactory = Program.ServiceProvider.GetRequiredService<SequenceItemFactory>();
 			InitializeComponent();
-			// The blink rate follows the system caret setting.
-			timer1.Interval = (int)GetCaretBlinkTime();
+			// The blink rate follows the system caret setting. INFINITE (0xFFFFFFFF) means no
+			// blinking: the caret stays drawn and the timer all but never ticks.
+			var blinkTime = GetCaretBlinkTime();
+			_blink = blinkTime == uint.MaxValue;
+			timer1.Interval = _blink ? int.MaxValue : (int)blinkTime;
 		}
 
 		public string Sequence
@@ -113,7 +116,11 @@ namespace Torrovik.Keyboard.Programmer
 			}
 
 			// measure the string
-			var sz = CreateGraphics().MeasureString(current.Label, this.Font);
+			SizeF sz;
+			using (var graphics = CreateGraphics())
+			{
+				sz = graphics.MeasureString(current.Label, this.Font);
+			}
 			// Width is the text width plus 4, but never less than ButtonHeight. For example, 10px
 			// of text still gives a 25px button.
 			var widths = Math.Max(sz.Width + 4, ButtonHeight);
@@ -209,7 +216,7 @@ namespace Torrovik.Keyboard.Programmer
 		private void timer1_Tick(object sender, System.EventArgs e)
 		{
 			_blink = !_blink;
-			Invalidate(new Region(_cursor));
+			Invalidate(_cursor);
 		}
 		
 		private void Editor_KeyDown(object sender, KeyEventArgs e)
@@ -301,6 +308,10 @@ namespace Torrovik.Keyboard.Programmer
 		/// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -20,6 +20,7 @@ namespace Torrovik.Keyboard.Programmer
 			if (_watcher != null)
 			{
 				_watcher.EnableRaisingEvents = false;
+				_watcher.Dispose();
 				_watcher = null;
 			}
 
@@ -83,6 +84,11 @@ namespace Torrovik.Keyboard.Programmer
 			// raised on that thread, not the UI thread.
 			while (isFileLocked(fileInfo)) 
 			{
+				// A file deleted or renamed meanwhile never comes free under this name.
+				if (!File.Exists(e.FullPath))
+				{
+					return;
+				}
 				Thread.Sleep(500);
 			}
 
