@@ -6,7 +6,7 @@ export KEYBOARD_STUB_DIR="$(mktemp -d)"
 cp -r stubs/sample/. "$KEYBOARD_STUB_DIR"
 echo "Stand-in folder: $KEYBOARD_STUB_DIR"
 # Started from its output folder, the program finds the Definitions folder of its project.
-cd 004_TorrovikKeyboardProgrammer/bin/Debug/net48
+cd TorrovikKeyboardProgrammer/bin/Debug/net48
 if [ -n "$DISPLAY" ]; then
     LD_PRELOAD="$winapi_preload" mono TorrovikKeyboardProgrammer.exe
 else

@@ -31,7 +31,7 @@ namespace Torrovik.Tests
             Stub.Write("serial", "SN42\n");
             Stub.Write("mapname", "Factory\n");
             Stub.Write("numlock", "on\n");
-            var shipped = System.IO.Path.Combine(RepositoryRoot(), "004_TorrovikKeyboardProgrammer", "Definitions");
+            var shipped = System.IO.Path.Combine(RepositoryRoot(), "TorrovikKeyboardProgrammer", "Definitions");
             Directory.CreateDirectory(System.IO.Path.Combine(Root, "Definitions"));
             Directory.CreateDirectory(System.IO.Path.Combine(Root, "Firmwares"));
             foreach (var file in Directory.GetFiles(shipped))
@@ -74,7 +74,7 @@ namespace Torrovik.Tests
         static string RepositoryRoot()
         {
             var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(System.IO.Path.Combine(directory.FullName, "004_TorrovikKeyboardProgrammer")))
+            while (!Directory.Exists(System.IO.Path.Combine(directory.FullName, "TorrovikKeyboardProgrammer")))
                 directory = directory.Parent;
             return directory.FullName;
         }
