@@ -74,10 +74,10 @@ namespace Torrovik.Dfu.Utils
             Properties.Vid = reader.ReadUInt16();
 
             ushort spec = reader.ReadUInt16();
-            string sufffix = new string(reader.ReadChars(3));
+            string suffix = new string(reader.ReadChars(3));
             byte length = reader.ReadByte();
 
-            if (0x011A != spec || "UFD" != sufffix || 0x10 != length)
+            if (0x011A != spec || "UFD" != suffix || 0x10 != length)
             {
                 throw new FormatException("Corrupt end of file suffix");
             }

@@ -51,7 +51,7 @@ namespace Torrovik.DfuWinUsb
         //
         private static string LogFileName = "";
         private static string LogPath = "";
-        static bool UsebackgroundWorkerThreaad = true;          // Use Background threading for Log Worker
+        static bool UseBackgroundWorkerThread = true;           // Use Background threading for Log Worker
         static bool AddDateTime = true;                         // Add date and time to log messages
 
         //
@@ -89,7 +89,7 @@ namespace Torrovik.DfuWinUsb
             { LogFileName = "log.txt"; }
 
             // Start up Log Worker Thread
-            if (UsebackgroundWorkerThreaad) 
+            if (UseBackgroundWorkerThread) 
             { 
                 // Not marked as a background thread, so the process keeps running until StopThread
                 // completes the queue and the worker loop ends.
@@ -123,7 +123,7 @@ namespace Torrovik.DfuWinUsb
         }
 
         //
-        // Log Message for defualt message type
+        // Log Message for default message type
         //
         public static void Log(string msg)
         {
@@ -131,7 +131,7 @@ namespace Torrovik.DfuWinUsb
 
             // The second LogRunning test is made under the lock that StopThread completes the
             // queue under, so Add never meets a completed queue.
-            if (UsebackgroundWorkerThreaad)
+            if (UseBackgroundWorkerThread)
             {
                 lock (_logMessages)
                 {
@@ -156,7 +156,7 @@ namespace Torrovik.DfuWinUsb
         {
             if (!LogRunning) return;
  
-            if (UsebackgroundWorkerThreaad)
+            if (UseBackgroundWorkerThread)
             {
                 lock (_logMessages)
                 {

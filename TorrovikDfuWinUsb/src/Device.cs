@@ -227,16 +227,16 @@ namespace Torrovik.DfuWinUsb
 
         internal DfuStatus byteToStatus(byte[] data)
         {
-            DfuStatus Empty = new DfuStatus();
+            DfuStatus status = new DfuStatus();
             {
-                Empty.Status = data[0];
-                Empty.PollTimeoutA = data[1];
-                Empty.PollTimeoutB = data[2];
-                Empty.PollTimeoutC = data[3];
-                Empty.State = data[4];
-                Empty.String = data[5];
+                status.Status = data[0];
+                status.PollTimeoutA = data[1];
+                status.PollTimeoutB = data[2];
+                status.PollTimeoutC = data[3];
+                status.State = data[4];
+                status.String = data[5];
             }
-            return Empty;
+            return status;
         }
 
 

@@ -28,7 +28,7 @@ namespace Torrovik.DfuWinUsb
         DfuDownloadIdle     = 5,
         DfuManifestSync     = 6,
         DfuManifest         = 7,
-        DfuManifectWaitReset = 8,
+        DfuManifestWaitReset = 8,
         DfuUploadIdle       = 9,
         DfuError            = 10,
         DfuUploadSync       = 0x91,

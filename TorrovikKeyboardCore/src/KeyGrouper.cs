@@ -11,7 +11,7 @@ namespace Torrovik.Keyboard.Core
             // merged only when neither is already grouped.
             if (ReferenceEquals(a, b))
             {
-                ResetGroupping(keyboard, a);
+                ResetGrouping(keyboard, a);
             }
             else
             {
@@ -47,10 +47,10 @@ namespace Torrovik.Keyboard.Core
                 // A diagonal merge covers a 2x2 block. The keys beside and below a are absorbed
                 // along with b, and each points back to a, so they too must be free keys.
                 var location = keyboard.LogicalLocation(a);
-                var tl = keyboard.KeyAt(location.Column + 1, location.Row);
+                var tr = keyboard.KeyAt(location.Column + 1, location.Row);
                 var bl = keyboard.KeyAt(location.Column, location.Row + 1);
                 var br = b;
-                if (tl?.GroupedWith != NeighbourPosition.None || bl?.GroupedWith != NeighbourPosition.None)
+                if (tr?.GroupedWith != NeighbourPosition.None || bl?.GroupedWith != NeighbourPosition.None)
                 {
                     return;
                 }
@@ -60,11 +60,11 @@ namespace Torrovik.Keyboard.Core
                 a.Selected = true;
                 b.Selected = false;
 
-                tl.GroupedWith = NeighbourPosition.Left;
+                tr.GroupedWith = NeighbourPosition.Left;
                 bl.GroupedWith = NeighbourPosition.Above;
                 br.GroupedWith = NeighbourPosition.Each;
 
-                tl.GroupedWithItem = a;
+                tr.GroupedWithItem = a;
                 bl.GroupedWithItem = a;
                 br.GroupedWithItem = a;
             }
@@ -86,7 +86,7 @@ namespace Torrovik.Keyboard.Core
             }
         }
 
-        private static void ResetGroupping(ControlKeyboard keyboard, Key a)
+        private static void ResetGrouping(ControlKeyboard keyboard, Key a)
         {
             foreach (var row in keyboard.Rows)
             {

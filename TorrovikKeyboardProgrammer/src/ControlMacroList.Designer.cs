@@ -17,16 +17,16 @@ namespace Torrovik.Keyboard.Programmer
         {
             this.listView1 = new System.Windows.Forms.ListView();
             this.columnHeaderLoc = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderKey = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderMacro = new System.Windows.Forms.ColumnHeader();
             this.SuspendLayout();
             // 
             // listView1
             // 
             this.listView1.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this.columnHeaderLoc,
-            this.columnHeader1,
-            this.columnHeader2});
+            this.columnHeaderKey,
+            this.columnHeaderMacro});
             this.listView1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.listView1.Location = new System.Drawing.Point(0, 0);
             this.listView1.Name = "listView1";
@@ -39,15 +39,15 @@ namespace Torrovik.Keyboard.Programmer
             // 
             this.columnHeaderLoc.Text = "Location";
             // 
-            // columnHeader1
+            // columnHeaderKey
             // 
-            this.columnHeader1.Text = "Key";
-            this.columnHeader1.Width = 80;
+            this.columnHeaderKey.Text = "Key";
+            this.columnHeaderKey.Width = 80;
             // 
-            // columnHeader2
+            // columnHeaderMacro
             // 
-            this.columnHeader2.Text = "Macro";
-            this.columnHeader2.Width = 120;
+            this.columnHeaderMacro.Text = "Macro";
+            this.columnHeaderMacro.Width = 120;
             // 
             // ControlMacroList
             // 
@@ -60,8 +60,8 @@ namespace Torrovik.Keyboard.Programmer
         }
 
         private System.Windows.Forms.ListView listView1;
-        private System.Windows.Forms.ColumnHeader columnHeader1;
-        private System.Windows.Forms.ColumnHeader columnHeader2;
+        private System.Windows.Forms.ColumnHeader columnHeaderKey;
+        private System.Windows.Forms.ColumnHeader columnHeaderMacro;
         private System.Windows.Forms.ColumnHeader columnHeaderLoc;
     }
 }

@@ -45,12 +45,12 @@ namespace Torrovik.Keyboard.Programmer
                 return;
             }
 
-            var Key = (Keys)e.Code;
+            var pressedKey = (Keys)e.Code;
 
             // With Ctrl held, Pause is treated as NumLock.
-            if (_ctrlDown && Key == Keys.Pause)
+            if (_ctrlDown && pressedKey == Keys.Pause)
             {
-                Key = Keys.NumLock;
+                pressedKey = Keys.NumLock;
             }
 
             if (e.Direction == KeyDirection.Down)
@@ -58,9 +58,9 @@ namespace Torrovik.Keyboard.Programmer
                 // 0xA2 is the Windows left Ctrl code, so right Ctrl never sets this flag.
                 if (e.Code == 0xa2) _ctrlDown = true;
 
-                textBoxLog.AppendText($"▼{Key} ");
+                textBoxLog.AppendText($"▼{pressedKey} ");
 
-                var codeSequence = _sequenceItemFactory.CreateFromKeyPress(Key).CodeSequence;
+                var codeSequence = _sequenceItemFactory.CreateFromKeyPress(pressedKey).CodeSequence;
 
                 // A repeated key down would append the same codes again, so the tail of _sequence
                 // is compared first. For example, [4,5] followed by [5] adds nothing. The tail is
@@ -77,7 +77,7 @@ namespace Torrovik.Keyboard.Programmer
             }
             else   // direction = up
             {
-                textBoxLog.AppendText($"▲{Key} ");
+                textBoxLog.AppendText($"▲{pressedKey} ");
                 // Every key-up decrements, even after a skipped key down, so the count can drop
                 // below zero. It is clamped further down.
                 _endOfSequenceCount--;

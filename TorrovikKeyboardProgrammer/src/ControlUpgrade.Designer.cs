@@ -15,7 +15,7 @@ namespace Torrovik.Keyboard.Programmer
 
         private void InitializeComponent()
         {
-            this.label5 = new System.Windows.Forms.Label();
+            this.labelNewFirmware = new System.Windows.Forms.Label();
             this.buttonUpgrade = new System.Windows.Forms.Button();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.panelUpgradeNow = new System.Windows.Forms.Panel();
@@ -27,15 +27,15 @@ namespace Torrovik.Keyboard.Programmer
             this.panelUpgradeProgress.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label5
+            // labelNewFirmware
             // 
-            this.label5.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            this.labelNewFirmware.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.label5.Location = new System.Drawing.Point(3, 0);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(300, 26);
-            this.label5.TabIndex = 1;
-            this.label5.Text = "A newer version of firmware is available for your keyboard.";
+            this.labelNewFirmware.Location = new System.Drawing.Point(3, 0);
+            this.labelNewFirmware.Name = "labelNewFirmware";
+            this.labelNewFirmware.Size = new System.Drawing.Size(300, 26);
+            this.labelNewFirmware.TabIndex = 1;
+            this.labelNewFirmware.Text = "A newer version of firmware is available for your keyboard.";
             // 
             // buttonUpgrade
             // 
@@ -64,7 +64,7 @@ namespace Torrovik.Keyboard.Programmer
             // 
             // panelUpgradeNow
             // 
-            this.panelUpgradeNow.Controls.Add(this.label5);
+            this.panelUpgradeNow.Controls.Add(this.labelNewFirmware);
             this.panelUpgradeNow.Controls.Add(this.buttonUpgrade);
             this.panelUpgradeNow.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelUpgradeNow.Location = new System.Drawing.Point(3, 3);
@@ -114,7 +114,7 @@ namespace Torrovik.Keyboard.Programmer
             this.ResumeLayout(false);
         }
 
-        private System.Windows.Forms.Label label5;
+        private System.Windows.Forms.Label labelNewFirmware;
         private System.Windows.Forms.Button buttonUpgrade;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
         private System.Windows.Forms.Panel panelUpgradeNow;

@@ -109,7 +109,7 @@ namespace Torrovik.Keyboard.Core.Device
             internal Int16 NumberFeatureDataIndices;
         }
 
-        #region GetHocomPointer
+        #region HID imports
 
         [DllImport("hid.dll", SetLastError = true)]
         internal static extern bool
@@ -196,7 +196,7 @@ namespace Torrovik.Keyboard.Core.Device
             // The length must match exactly, or nothing is written.
             if (buffer.Length != _capabilities.OutputReportByteLength)
             {
-                // Buffer does not match the size in the sdapie, it must be the same size
+                // Buffer does not match the size in the capabilities, it must be the same size
                 throw new ArgumentException($"Buffer size needs to match that reported in capabilities of {_capabilities.OutputReportByteLength} bytes");
             }
             await _stream.WriteAsync(buffer, 0, buffer.Length);

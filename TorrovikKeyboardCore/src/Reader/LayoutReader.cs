@@ -33,23 +33,23 @@ namespace Torrovik.Keyboard.Core.Reader
             // Any other root leaves the keys untouched.
             if (doc.Root.Name != "keys") return;
 
-            foreach (var row in doc.Root.Elements())
+            foreach (var keyElement in doc.Root.Elements())
             {
-                var row_ = GetAttribute(row, "r");
-                var col_ = GetAttribute(row, "c");
+                var row = GetAttribute(keyElement, "r");
+                var column = GetAttribute(keyElement, "c");
 
-                var item = keys.Where(x => x.Column == col_ && x.Row == row_).FirstOrDefault();
+                var item = keys.Where(x => x.Column == column && x.Row == row).FirstOrDefault();
 
                 // Entries for positions that have no key are ignored.
                 if (item is null) continue;
 
-                var labelAttribute = row.Attribute("label");
-                var seqAttribute = row.Attribute("seq");
-                var colorAttribute = row.Attribute("color");
-                var groupedWithAttribute = row.Attribute("groupedWith");
+                var labelAttribute = keyElement.Attribute("label");
+                var seqAttribute = keyElement.Attribute("seq");
+                var colorAttribute = keyElement.Attribute("color");
+                var groupedWithAttribute = keyElement.Attribute("groupedWith");
 
                 // code is always overwritten, so an entry without it sets the code to 0.
-                item.Code = GetAttribute(row, "code");
+                item.Code = GetAttribute(keyElement, "code");
 
                 if (labelAttribute != null)
                     item.Legend = labelAttribute.Value;

@@ -46,7 +46,7 @@ namespace Torrovik.Keyboard.Core.Sequence
             {
                 int[] itemToProcess = sequenceItem;
 
-                // All keys in thie entry are modifier keys.
+                // All keys in this entry are modifier keys.
                 if (sequenceItem.All(c => c >= ModifierKeyStartCode))
                 {
                     itemToProcess = DuplicateModifiersForDeviceSequence(sequenceItem).ToArray();
