@@ -32,8 +32,7 @@ namespace Torrovik.Keyboard.Programmer
 
             var keys =
                 _keyboardCtrl.Rows.SelectMany(x => x.Items)
-                .Where(x => x is Core.Key)
-                .Select(x => x as Core.Key);
+                .OfType<Core.Key>();
 
             foreach (var key in keys)
             {

@@ -55,8 +55,8 @@ namespace Torrovik.Keyboard.Programmer
 
             if (e.Direction == KeyDirection.Down)
             {
-                // 0xA2 is the Windows left Ctrl code, so right Ctrl never sets this flag.
-                if (e.Code == 0xa2) _ctrlDown = true;
+                // Only the left Ctrl sets this flag; right Ctrl never does.
+                if (e.Code == (int)Keys.LControlKey) _ctrlDown = true;
 
                 textBoxLog.AppendText($"▼{pressedKey} ");
 
@@ -84,8 +84,8 @@ namespace Torrovik.Keyboard.Programmer
 
                 if (_endOfSequenceCount == 0)
                 {
-                    // Exactly 224 followed by 230 is reduced to 230 alone before matching.
-                    if (_sequence.Count == 2 && _sequence[0] == 224 && _sequence[1] == 230)
+                    // Exactly LControl followed by RAlt is reduced to RAlt alone before matching.
+                    if (_sequence.Count == 2 && _sequence[0] == KeyCodes.Modifier.LControl && _sequence[1] == KeyCodes.Modifier.RAlt)
                     {
                         _sequence.RemoveAt(0);
                     }
@@ -151,8 +151,7 @@ namespace Torrovik.Keyboard.Programmer
         {
             _hook.Stop();
 
-            var keys = from key in _keyboard.AllKeys() select key;
-            foreach (var key in keys)
+            foreach (var key in _keyboard.AllKeys())
             {
                 key.Hit = 0;
             }

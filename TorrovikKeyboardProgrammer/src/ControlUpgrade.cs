@@ -195,7 +195,7 @@ namespace Torrovik.Keyboard.Programmer
             }
 
             // For example, Current 512 of Total 2048 gives 25.
-            progressBar1.Value = (int)(((float)e.Current / (float)e.Total) * 100d);
+            progressBar1.Value = (int)(((float)e.Current / e.Total) * 100d);
             DebugLog.Log($"Progress {labelStage.Text} {progressBar1.Value}");
         }
     }

@@ -49,7 +49,7 @@ namespace Torrovik.Keyboard.Programmer
 
 		public string Sequence
 		{
-			get => _items.Select(x => (int[])x.CodeSequence).ToArray().ToDeviceSequence();
+			get => _items.Select(x => x.CodeSequence).ToArray().ToDeviceSequence();
 			set
 			{
 				_items.Clear();
@@ -132,8 +132,7 @@ namespace Torrovik.Keyboard.Programmer
 				top += ButtonHeight + 2;
 			}
 
-			var itemPosition = new Rectangle(left, top, (int)widths, ButtonHeight);
-			current.Position = itemPosition;
+			current.Position = new Rectangle(left, top, (int)widths, ButtonHeight);
 		}
 
 		private void SetCursorPosition()
@@ -177,7 +176,7 @@ namespace Torrovik.Keyboard.Programmer
 					var keyBrush = Constants.KeyBrush;
 					var textBrush = Brushes.White;
 					// A sequence holding only the Disabled code is drawn greyed out.
-					if (item.CodeSequence.Length == 1 && item.CodeSequence[0] == (int)KeyCodes.Reserved.Disabled)
+					if (item.CodeSequence.Length == 1 && item.CodeSequence[0] == KeyCodes.Reserved.Disabled)
 					{
 						keyBrush = Constants.DisabledKeyBrush;
 						textBrush = Constants.DisabledKeyPen.Brush;

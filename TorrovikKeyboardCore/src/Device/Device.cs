@@ -225,8 +225,7 @@ namespace Torrovik.Keyboard.Core.Device
             // is trimmed.
             byte[] Out = new byte[64];
             HidD_GetProductString(_handle, Out, Out.Length);
-            string productString = Encoding.Unicode.GetString(Out).Trim('\0');
-            return productString;
+            return Encoding.Unicode.GetString(Out).Trim('\0');
         }
 
         public string GetFeatureReportAsString(ReportId reportId) {
@@ -235,8 +234,7 @@ namespace Torrovik.Keyboard.Core.Device
             if (report == null) return string.Empty;
 
             // Byte 0 holds the report id, so the text starts at byte 1.
-            string text = Encoding.ASCII.GetString(report, 1, report.Length - 1).Trim('\0');
-            return text;
+            return Encoding.ASCII.GetString(report, 1, report.Length - 1).Trim('\0');
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace Torrovik.Keyboard.Core.Device
             args.Added = new List<Device>();
             // Copy the list first, or the Clear below would empty the Removed list that handlers
             // receive.
-            args.Removed = _devices.Select(x => x).ToList();
+            args.Removed = _devices.ToList();
             _devices.Clear();
             Changed?.Invoke(this, args);
         }
@@ -57,7 +57,7 @@ namespace Torrovik.Keyboard.Core.Device
         {
             DebugLog.Log("Start search for USB HID Device 0x173E 0x005A");
             await Task.Delay(msWaitBeforeSearch);
-            DebugLog.Log($"After await");
+            DebugLog.Log("After await");
             try
             {
                 IList<Device> foundDevices = Device.FindDevices(0x173E, 0x005A, 1);
@@ -77,7 +77,7 @@ namespace Torrovik.Keyboard.Core.Device
                         device.Close();
                     }
 
-                    DebugLog.Log($"Found HID, serial number {device.SerialNumber.ToString()}");
+                    DebugLog.Log($"Found HID, serial number {device.SerialNumber}");
                 }
 
                 DeviceChangeEventArgs args = new DeviceChangeEventArgs();

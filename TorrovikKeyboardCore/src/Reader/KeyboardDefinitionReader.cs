@@ -92,11 +92,10 @@ namespace Torrovik.Keyboard.Core.Reader
         private static void BuildKeyMapping(KeyboardDefinition definition, KeyboardDefinitionXml xml)
         {
             var keys = xml.Rows.SelectMany(r => r.Items?.OfType<KeyDefinitionXml>() ?? Enumerable.Empty<KeyDefinitionXml>());
-            var hiddenMappings = xml.HiddenMappings;
 
             // The indexer overwrites, so a later entry for the same Keys value wins; hidden
             // mappings come last and override layout keys.
-            foreach (var key in keys.Concat(hiddenMappings ?? Enumerable.Empty<KeyDefinitionXml>()).ToList())
+            foreach (var key in keys.Concat(xml.HiddenMappings ?? Enumerable.Empty<KeyDefinitionXml>()).ToList())
             {
                 // A key with no winKey, or one that is not a Keys name, gets no mapping, and its
                 // combos are skipped too.
@@ -109,9 +108,7 @@ namespace Torrovik.Keyboard.Core.Reader
                         KeycodeSequence = new int[] { key.Code }
                     };
 
-                    var combos = key.Combos;
-
-                    foreach(var combo in combos ?? Enumerable.Empty<ComboDefinitionXml>())
+                    foreach(var combo in key.Combos ?? Enumerable.Empty<ComboDefinitionXml>())
                     {
                         if (combo.ModifierKey != null && Enum.TryParse<Keys>(combo.ModifierKey, out var comboKey))
                         {

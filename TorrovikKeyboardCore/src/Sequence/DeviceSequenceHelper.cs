@@ -18,9 +18,8 @@ namespace Torrovik.Keyboard.Core.Sequence
         /// <returns>A command sequence string equivalent to the application representation.</returns>
         public static string ToDeviceSequence(this int[][] applicationSequence)
         {
-            IEnumerable<int> keys = BuildDeviceSequence(applicationSequence);
             // Codes are joined with semicolons, so [[LControl, A]] becomes "224;4".
-            return String.Join(";", keys);
+            return String.Join(";", BuildDeviceSequence(applicationSequence));
         }
 
         /// <summary>Converts a device key sequence into a logical sequence.</summary>
@@ -180,7 +179,7 @@ namespace Torrovik.Keyboard.Core.Sequence
                 keyCodes.AddRange(activeModifiers.Except(new int[] { KeyCodes.Modifier.RAlt, }));
                 return keyCodes.ToArray();
             }
-            return activeModifiers.ToArray(); ;
+            return activeModifiers.ToArray();
         }
     }
 }

@@ -44,8 +44,7 @@ namespace Torrovik.Keyboard.Core.Writer
 
                 element.Add(keyElement);
             }
-            var document = new XDocument(element);
-            document.Save(stream);
+            new XDocument(element).Save(stream);
         }
 
     }

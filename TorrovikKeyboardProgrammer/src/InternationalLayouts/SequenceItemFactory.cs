@@ -8,7 +8,7 @@ namespace Torrovik.Keyboard.Programmer.InternationalLayouts
 	internal class SequenceItemFactory
 	{
 		private const int PauseTimeUnitInMs = 10;
-		private static readonly int PauseKeyCode = (int)KeyCodes.Reserved.Pause;
+		private static readonly int PauseKeyCode = KeyCodes.Reserved.Pause;
 
 		private readonly KeyboardDefinitionProvider _definitionProvider;
 
